@@ -289,6 +289,7 @@ public class GameManager : SingletonMB<GameManager>
 
 	void OnCloseNoVideoPopup()
 	{
+		m_InfoView.onClosePopup -= OnCloseNoVideoPopup;
 		CollectMoney(m_SavedEarningMoney);
 	}
 

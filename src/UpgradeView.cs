@@ -179,7 +179,7 @@ public class UpgradeView : SingletonMB<UpgradeView>
 
 	public void Play()
 	{
-        if(m_GameManager.currentPhase == GamePhase.HOME)
+        if(m_GameManager.currentPhase == GamePhase.FIRST_HIT)
         {
 		    m_GameManager.ChangePhase(GamePhase.HITS);
         }
