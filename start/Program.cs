@@ -267,23 +267,34 @@ public static class GameScene
         return Screen();
     }
 
-    /// <summary>The gun, each shown text, each shown image's sprite, then the buttons that can be pressed.</summary>
+    /// <summary>The gun, the camera, each shown text, each shown image's sprite (not under a faded group), then the buttons that can be pressed.</summary>
     public static string Screen()
     {
         StringBuilder screen = new StringBuilder();
         Gun gun = UnityEngine.Object.FindObjectOfType<Gun>();
         if(gun != null) screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "gun: {0} at {1:F2}, {2:F2}", gun.gameObject.name, gun.transform.position.x, gun.transform.position.y));
+        MainCamera view = MainCamera.Instance;
+        screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera at {0:F2}, {1:F2}, size {2:F2}: left {3:F2}, right {4:F2}, bottom {5:F2}", view.transform.position.x,
+            view.transform.position.y, view.GetComponent<Camera>().orthographicSize, view.leftX, view.rightX, view.bottomY));
         GameObject bestLine = GameObject.Find("BestLine");
         if(bestLine != null) screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "best line at {0:F2}", bestLine.transform.position.x));
         foreach(Text text in UnityEngine.Object.FindObjectsOfType<Text>())
-            if(text.enabled) screen.AppendLine(Name(text) + ": " + text.text.Replace("\n", " ") + (text.color.a < 1 ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:F2})", text.color.a) : ""));
+            if(text.enabled && Visible(text)) screen.AppendLine(Name(text) + ": " + text.text.Replace("\n", " ") + (text.color.a < 1 ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:F2})", text.color.a) : ""));
         foreach(Image image in UnityEngine.Object.FindObjectsOfType<Image>())
-            if(image.enabled && image.sprite != null) screen.AppendLine(Name(image) + ": [" + image.sprite.name + "]");
+            if(image.enabled && image.sprite != null && Visible(image)) screen.AppendLine(Name(image) + ": [" + image.sprite.name + "]");
         List<string> buttons = new List<string>();
         foreach(Button button in UnityEngine.Object.FindObjectsOfType<Button>())
             if(button.IsInteractable()) buttons.Add(button.gameObject.name);
         screen.Append("buttons: " + string.Join(", ", buttons));
         return screen.ToString();
+    }
+
+    // Under no group that has faded out.
+    static bool Visible(Component _Component)
+    {
+        for(Transform t = _Component.transform; t != null; t = t.parent)
+            if(t.GetComponent<CanvasGroup>() != null && t.GetComponent<CanvasGroup>().alpha <= 0) return false;
+        return true;
     }
 
     // Names a text inside a button after that button too, since slots and shop buttons share names.
