@@ -237,7 +237,7 @@ public static class GameScene
     // ==========================================================
 
     /// <summary>Clicks the first button of that name that is shown and can be pressed.</summary>
-    public static bool Press(string _Name)
+    static bool Press(string _Name)
     {
         foreach(Button button in UnityEngine.Object.FindObjectsOfType<Button>())
             if(button.gameObject.name == _Name && button.Press()) return true;

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public class Rigidbody2D : Component
     {
-        public Vector2 velocity;
+        Vector2 m_Velocity;
         public bool isKinematic;
         public float mass = 1;
         Vector2 m_Force;
@@ -20,8 +20,8 @@ namespace UnityEngine
         {
             if(!isKinematic)
             {
-                velocity = velocity + (m_Force * (1 / mass) + new Vector2(0, -9.81f)) * _Step;
-                transform.position = transform.position + new Vector3(velocity.x, velocity.y, 0) * _Step;
+                m_Velocity = m_Velocity + (m_Force * (1 / mass) + new Vector2(0, -9.81f)) * _Step;
+                transform.position = transform.position + new Vector3(m_Velocity.x, m_Velocity.y, 0) * _Step;
             }
             m_Force = Vector2.zero;
         }

@@ -88,7 +88,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
-        public bool activeSelf { get { return m_Active; } }
         public bool activeInHierarchy { get { return m_Active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
         public T AddComponent<T>() where T : Component, new()
@@ -223,7 +222,7 @@ namespace UnityEngine
     {
         public const float c_Step = 1f / 60f;
         public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        public static int frameCount;
+        internal static int frameCount;
 
         internal static List<GameObject> s_Objects = new List<GameObject>();
         internal static List<GameObject> s_ToDestroy = new List<GameObject>();
