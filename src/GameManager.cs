@@ -268,8 +268,8 @@ public class GameManager : SingletonMB<GameManager>
 	}
 
 	/// <summary>
-	/// A completed video pays double. Otherwise closing the popup pays the single amount. The END
-	/// reload is scheduled here whatever the outcome.
+	/// A completed video pays double and, in END, schedules the reload here. Otherwise closing the
+	/// popup pays the single amount, and CollectMoney schedules it.
 	/// </summary>
 	void VideoCallback(bool _Completed)
 	{
@@ -282,7 +282,7 @@ public class GameManager : SingletonMB<GameManager>
 			m_InfoView.SetDescription("NO VIDEO\nAVAILABLE");
 			m_InfoView.gameObject.SetActive(true);
 		}
-		if(m_CurrentPhase == GamePhase.END) {
+		if(_Completed && m_CurrentPhase == GamePhase.END) {
 			StartCoroutine(WaitAndReload());
 		}
 	}

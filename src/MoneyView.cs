@@ -9,6 +9,8 @@ public class MoneyView : SingletonMB<MoneyView>
 
     Color m_ColorBuffer;
 
+    Coroutine m_AnimationCoroutine;
+
     void Awake() 
     {
         m_ColorBuffer = Color.white;
@@ -23,7 +25,8 @@ public class MoneyView : SingletonMB<MoneyView>
 
         if(_Added != 0)
         {
-            StartCoroutine(PlayAnimation(_Added));
+            if(m_AnimationCoroutine != null) StopCoroutine(m_AnimationCoroutine);
+            m_AnimationCoroutine = StartCoroutine(PlayAnimation(_Added));
         }
     }
 

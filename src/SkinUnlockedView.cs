@@ -9,6 +9,8 @@ public class SkinUnlockedView : SingletonMB<SkinUnlockedView>
 
     SkinData m_UnlockedSkin;
 
+    GameObject m_SkinPreview;
+
 	void Awake() 
 	{
 		m_GameManager = GameManager.Instance;
@@ -16,7 +18,9 @@ public class SkinUnlockedView : SingletonMB<SkinUnlockedView>
     
     public void Define(SkinData _Data)
     {
+        if(m_SkinPreview != null) GameObject.Destroy(m_SkinPreview);
         GameObject _Instance = GameObject.Instantiate<GameObject>(_Data.m_SkinPreview, m_SkinContainer);
+        m_SkinPreview = _Instance;
         RectTransform _Transform = _Instance.GetComponent<RectTransform>();
 
         _Transform.anchorMax = Vector2.one;

@@ -308,13 +308,14 @@ public static class GameScene
 
 public static class Program
 {
-    /// <summary>Arguments: the preferences file (default prefs.txt), and --no-video to have no rewarded video.</summary>
+    /// <summary>Arguments: the preferences file (default prefs.txt), --no-video to have no rewarded video, --skip-video to close each one before its end.</summary>
     public static void Main(string[] _Args)
     {
         string prefs = "prefs.txt";
         foreach(string arg in _Args)
         {
             if(arg == "--no-video") VoodooSauce.rewardedVideoAvailable = false;
+            else if(arg == "--skip-video") VoodooSauce.rewardedVideoWatched = false;
             else prefs = arg;
         }
         GameScene.Boot(prefs);

@@ -1,6 +1,6 @@
 // Stand-in of the VoodooSauce SDK (ads, analytics, cross-promotion, privacy consent and the app
 // store), not the SDK: each call prints what it was asked. Ads and videos are available and
-// watched to their end; consent applies. The store is ready at once, can't tell prices and answers
+// watched to their end unless a switch says otherwise; consent applies. The store is ready at once, can't tell prices and answers
 // unpaid: no purchase or restore completes and nothing becomes owned.
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,8 @@ public static class VoodooSauce
 {
     /// <summary>False makes no rewarded video available.</summary>
     public static bool rewardedVideoAvailable = true;
+    /// <summary>False has each rewarded video closed before its end.</summary>
+    public static bool rewardedVideoWatched = true;
 
     static bool s_StorePaid;
     static string[] s_Consumables = new string[0];
@@ -40,8 +42,8 @@ public static class VoodooSauce
 
     public static void ShowRewardedVideo(Action<bool> _OnFinished)
     {
-        Say("rewarded video watched to its end");
-        _OnFinished(true);
+        Say(rewardedVideoWatched ? "rewarded video watched to its end" : "rewarded video closed before its end");
+        _OnFinished(rewardedVideoWatched);
     }
 
     public static void RequestGdprApplicability(Action<bool> _OnAnswer)

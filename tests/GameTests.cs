@@ -24,6 +24,7 @@ public class GameTests : IDisposable
         Console.SetOut(m_Console);
         VoodooSauce.storePaid = false;
         VoodooSauce.rewardedVideoAvailable = true;
+        VoodooSauce.rewardedVideoWatched = true;
     }
 
     /// <summary>Boots the start's scene on a fresh preferences file of "key\tvalue" lines.</summary>
@@ -176,6 +177,14 @@ public class GameTests : IDisposable
         int reward = Fly();
         Do("press RewardView.OnCollectDoubleButton");
         Assert.Equal(2 * reward, PlayerPrefs.GetInt("Money"));
+
+        // A video closed before its end leaves the popup up past the reload delay; closing it pays once.
+        VoodooSauce.rewardedVideoWatched = false;
+        Boot();
+        reward = Fly();
+        Do("press RewardView.OnCollectDoubleButton", "wait 1.1", "press InfoView.CloseView");
+        Assert.Equal(reward, PlayerPrefs.GetInt("Money"));
+        Assert.Contains("UpgradeView.Play", Buttons(Do("wait 1")));
 
         VoodooSauce.rewardedVideoAvailable = false;
         Boot("OfflineEarningDate\t" + DateTime.Now.AddHours(-2).ToString());
