@@ -94,7 +94,7 @@ public class GameManager : SingletonMB<GameManager>
         // The skin whose m_SkinName matches the saved selection spawns at its prefab's own
         // position. That x becomes the zero point for the score.
         GameObject prefab = currentSkin.m_SkinPrefab;
-        GameObject created = Instantiate(prefab, prefab.transform.position, Quaternion.identity) as GameObject;
+        GameObject created = Instantiate(prefab, prefab.transform.position, Quaternion.identity);
         m_GunTr = created.transform;
         m_BaseX = m_GunTr.position.x;
     }
@@ -342,7 +342,7 @@ public class GameManager : SingletonMB<GameManager>
 
 		Destroy(m_GunTr.gameObject);
         GameObject prefab = _Skin.m_SkinPrefab;
-		GameObject created = Instantiate(prefab, prefab.transform.position, Quaternion.identity) as GameObject;
+		GameObject created = Instantiate(prefab, prefab.transform.position, Quaternion.identity);
 		m_GunTr = created.transform;
         m_BaseX = m_GunTr.position.x;
 		m_MainCamera.ChangeTarget(m_GunTr);

@@ -68,7 +68,7 @@ public class MainCamera : SingletonMB<MainCamera>
 
     void Start()
     {
-        m_Target = (SingletonMB<Gun>.Instance as Gun).transform;
+        m_Target = SingletonMB<Gun>.Instance.transform;
     }
 
     public void ChangeTarget(Transform _Transform)

@@ -141,7 +141,7 @@ public class StatsManager : SingletonMB<StatsManager>
     private int GetPrice(string _Save, int _Price, float _Grow)
     {
     	int price = _Price;
-    	int change = Mathf.RoundToInt((float)_Price * (float)GetStat(_Save) * _Grow);
+    	int change = Mathf.RoundToInt(_Price * GetStat(_Save) * _Grow);
     	return price + change;
     }
 

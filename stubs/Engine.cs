@@ -32,13 +32,13 @@ namespace UnityEngine
             if(_Object is GameObject go) Host.s_ToDestroy.Add(go);
         }
 
-        public static Object Instantiate(Object _Original, Vector3 _Position, Quaternion _Rotation)
+        public static T Instantiate<T>(T _Original, Vector3 _Position, Quaternion _Rotation) where T : Object
         {
-            GameObject clone = Host.Clone((GameObject)_Original, null);
+            GameObject clone = Host.Clone((GameObject)(Object)_Original, null);
             clone.transform.position = _Position;
             clone.transform.rotation = _Rotation;
             Host.Wake(clone);
-            return clone;
+            return (T)(Object)clone;
         }
 
         public static T Instantiate<T>(T _Original, Transform _Parent) where T : Object
