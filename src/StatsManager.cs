@@ -71,8 +71,7 @@ public class StatsManager : SingletonMB<StatsManager>
         // On first launch the stored date is now, so no hours have passed.
         if(!PlayerPrefs.HasKey("OfflineEarningDate")) PlayerPrefs.SetString("OfflineEarningDate", now.ToString());
 
-        string s_LastLog = PlayerPrefs.GetString("OfflineEarningDate");
-        System.DateTime lastLog = System.DateTime.Parse(s_LastLog);
+        System.DateTime lastLog = System.DateTime.Parse(PlayerPrefs.GetString("OfflineEarningDate"));
         System.TimeSpan difference = now.Subtract(lastLog);
 
         // Pay is whole hours × m_OfflineEarning × 100, e.g. 3.7 h at 2 gives 3 × 2 × 100 = 600.
@@ -140,9 +139,7 @@ public class StatsManager : SingletonMB<StatsManager>
     /// </summary>
     private int GetPrice(string _Save, int _Price, float _Grow)
     {
-    	int price = _Price;
-    	int change = Mathf.RoundToInt(_Price * GetStat(_Save) * _Grow);
-    	return price + change;
+    	return _Price + Mathf.RoundToInt(_Price * GetStat(_Save) * _Grow);
     }
 
     private int GetStat(string _Save)
