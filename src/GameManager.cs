@@ -79,13 +79,13 @@ public class GameManager : SingletonMB<GameManager>
     	m_BuyableGuns = new List<SkinData>();
         // Every SkinData asset under the Resources "Guns" folder is split by m_Buyable. Each list
         // is then sorted by m_Order, so a list index follows unlock order.
-        SkinData[] loads = Resources.LoadAll<SkinData>("Guns");
-        for(int i = 0; i < loads.Length; i++) {
-        	if(loads[i].m_SkinName.Equals(selectedSkinName)) {
-        		currentSkin = loads[i];
+        SkinData[] loadedSkins = Resources.LoadAll<SkinData>("Guns");
+        for(int i = 0; i < loadedSkins.Length; i++) {
+        	if(loadedSkins[i].m_SkinName.Equals(selectedSkinName)) {
+        		currentSkin = loadedSkins[i];
         	}
-        	if(loads[i].m_Buyable) m_BuyableGuns.Add(loads[i]);
-        	else m_FreeGuns.Add(loads[i]);
+        	if(loadedSkins[i].m_Buyable) m_BuyableGuns.Add(loadedSkins[i]);
+        	else m_FreeGuns.Add(loadedSkins[i]);
         }
 
         m_FreeGuns.Sort((x, y) => x.m_Order.CompareTo(y.m_Order));

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class MainCamera : SingletonMB<MainCamera>
 {
-    private float c_SmallPlanY;
-    private float c_SmallPlanRatio = 9;
-    private float c_LargePlanRatio = 36;
-    private float c_LargePlanY = 9;
+    private float m_SmallPlanY;
+    private float m_SmallPlanHeight = 9;
+    private float m_LargePlanHeight = 36;
+    private float m_LargePlanY = 9;
     const float c_BgInterval = 300;
 
     public MeshRenderer m_Background;
@@ -51,16 +51,16 @@ public class MainCamera : SingletonMB<MainCamera>
         // Large-plan height and y depend on aspect: below 1.5 they are 18/4, below 2 they are
         // 36/9, otherwise 75/17.
         if(m_Camera.aspect < 1.5f) {
-            c_LargePlanRatio = 18;
-            c_LargePlanY = 4;
+            m_LargePlanHeight = 18;
+            m_LargePlanY = 4;
         }
         else if(m_Camera.aspect < 2f) {
-            c_LargePlanRatio = 36;
-            c_LargePlanY = 9;
+            m_LargePlanHeight = 36;
+            m_LargePlanY = 9;
         }
         else {
-            c_LargePlanRatio = 75;
-            c_LargePlanY = 17;
+            m_LargePlanHeight = 75;
+            m_LargePlanY = 17;
         }
 
         Refresh();
@@ -125,19 +125,19 @@ public class MainCamera : SingletonMB<MainCamera>
             m_PosBuffer.x = Mathf.Lerp(m_Transform.position.x, m_Target.position.x, 0.3f);
         }
 
-        // Maps target y into 0..1. c_SmallPlanY defaults to 0, so with c_LargePlanY 9 a target at
+        // Maps target y into 0..1. m_SmallPlanY defaults to 0, so with m_LargePlanY 9 a target at
         // y 4.5 gives 0.5 before the curve.
-        m_Percent = Mathf.Clamp(m_Target.position.y, c_SmallPlanY, c_LargePlanY);
-        m_Percent -= c_SmallPlanY;
-        m_Percent /= (c_LargePlanY - c_SmallPlanY);
+        m_Percent = Mathf.Clamp(m_Target.position.y, m_SmallPlanY, m_LargePlanY);
+        m_Percent -= m_SmallPlanY;
+        m_Percent /= (m_LargePlanY - m_SmallPlanY);
         m_Percent = m_MovingCurve.Evaluate(m_Percent);
         // Halves the remaining gap each step to smooth zoom changes.
         m_LerpedPercent = Mathf.Lerp(m_LerpedPercent, m_Percent, 0.5f);
 
-        m_FixedWidthCamera.m_CameraHeight = Mathf.Lerp(c_SmallPlanRatio, c_LargePlanRatio, m_LerpedPercent);
+        m_FixedWidthCamera.m_CameraHeight = Mathf.Lerp(m_SmallPlanHeight, m_LargePlanHeight, m_LerpedPercent);
         m_FixedWidthCamera.Refresh();
 
-        m_PosBuffer.Set(m_PosBuffer.x, Mathf.Lerp(c_SmallPlanY, c_LargePlanY, m_LerpedPercent), m_PosBuffer.z);
+        m_PosBuffer.Set(m_PosBuffer.x, Mathf.Lerp(m_SmallPlanY, m_LargePlanY, m_LerpedPercent), m_PosBuffer.z);
 
         m_Transform.position = m_PosBuffer;
     }

@@ -53,10 +53,10 @@ public class SkinView : SingletonMB<SkinView>
 
     void LoadFreeGuns(string _SelectedGun)
     {
-        List<SkinData> _Gun = m_GameManager.freeGuns;
-        for(int i = 0; i < _Gun.Count; ++i)
+        List<SkinData> _Guns = m_GameManager.freeGuns;
+        for(int i = 0; i < _Guns.Count; ++i)
         {
-            SkinData _Data = _Gun[i];
+            SkinData _Data = _Guns[i];
 
             GameObject _Slot = GameObject.Instantiate<GameObject>(_Data.m_SkinPreview, m_Group);
             Button _SkinButton = _Slot.GetComponent<Button>();
@@ -82,10 +82,10 @@ public class SkinView : SingletonMB<SkinView>
 
     void LoadBuyableGuns(string _SelectedGun)
     {
-        List<SkinData> _Gun = m_GameManager.buyableGuns;
-        for(int i = 0; i < _Gun.Count; ++i)
+        List<SkinData> _Guns = m_GameManager.buyableGuns;
+        for(int i = 0; i < _Guns.Count; ++i)
         {
-            SkinData _Data = _Gun[i];
+            SkinData _Data = _Guns[i];
 
             GameObject _Slot = GameObject.Instantiate<GameObject>(_Data.m_SkinPreview, m_Group);
             RectTransform _SlotTransform = _Slot.GetComponent<RectTransform>();
