@@ -1,7 +1,8 @@
 // Stand-in of the VoodooSauce SDK (ads, analytics, cross-promotion, privacy consent and the app
 // store), not the SDK: each call prints what it was asked. Ads and videos are available and
-// watched to their end unless a switch says otherwise; consent applies. The store is ready at once, can't tell prices and answers
-// unpaid: no purchase or restore completes and nothing becomes owned.
+// watched to their end unless a switch says otherwise; consent applies. The store is ready at
+// once, can't tell prices and answers unpaid: no purchase or restore completes and nothing becomes
+// owned.
 using System;
 using System.Collections.Generic;
 

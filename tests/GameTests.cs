@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>One test a job, through the start's scene and frame loop, then the rules they rest on.</summary>
+/// <summary>What a player does, played through the start's scene and frame loop, then the rules it rests on.</summary>
 public class GameTests : IDisposable
 {
     readonly StringWriter m_Log = new StringWriter();
@@ -63,7 +63,7 @@ public class GameTests : IDisposable
         return int.Parse(quantity.Substring("RewardView.m_Quantity: ".Length).TrimEnd('m'));
     }
 
-    // ========================================================== jobs
+    // ========================================================== play
 
     [Fact]
     public void Start_ShowsTheHomeScreen()
